@@ -24,9 +24,7 @@ namespace Ixvevo.Bridge.Client.SDKs.WMISDK.JsonObjects
 
         public GetWmiClassObjectTextRequest(string inWmiClass, string inFilter, string inWmiNamespace)
         {
-            // Names the property request class, so exceptions from this constructor report that
-            // name.
-            string methodName = nameof(GetWmiPropertyValueRequest);
+            string methodName = nameof(GetWmiClassObjectTextRequest);
             UtilHelper utilHelper = new UtilHelper(SystemInformationEventSource.Log, WMIServiceErrors.ErrorMessages);
 
             if (string.IsNullOrEmpty(inWmiClass))
