@@ -183,10 +183,14 @@ namespace Ixvevo.Bridge.Stubs.WMIService
                     return 0;
 
                 case WMIServiceCommands.SetBiosSystemDefaults:
-                    result = (string)message["password"] == (string)data["password"] ? Applied : AccessDenied;
-                    foreach (JObject setting in (int)result == Applied ? Settings() : Enumerable.Empty<JObject>())
+                    result = AccessDenied;
+                    if ((string)message["password"] == (string)data["password"])
                     {
-                        setting["CurrentValue"] = setting["DefaultValue"];
+                        foreach (JObject setting in Settings())
+                        {
+                            setting["CurrentValue"] = setting["DefaultValue"];
+                        }
+                        result = Applied;
                     }
                     return 0;
 
