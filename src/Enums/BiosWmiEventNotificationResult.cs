@@ -24,15 +24,19 @@ namespace Ixvevo.Bridge.Client.SDKs.WMISDK.Enums
 
         #region COMBINED-RESULT RESPONSES
         /// <summary>
-        /// Duplicate keys use the indexer, so later entries overwrite earlier ones: only the four
-        /// unregister texts remain.
+        /// Texts for the register codes; the unregister codes reuse 0 to 3, so their texts stand in
+        /// UnregisterResultMessages.
         /// </summary>
         public static Dictionary<int, string> ResultMessages = new Dictionary<int, string>
         {
             [EventListeningStopped] = "Event Listening Stopped",
             [SpecifiedEventIdWasAdded] = "Specified Event Id Was Added",
             [ChangedToAllEventsListening] = "Changed To All Events Listening",
-            [SpecifiedEventIdIsAlreadyRegistered] = "Specified Event Id Is Already Registered",
+            [SpecifiedEventIdIsAlreadyRegistered] = "Specified Event Id Is Already Registered"
+        };
+
+        public static Dictionary<int, string> UnregisterResultMessages = new Dictionary<int, string>
+        {
             [RequestedStopEventListening] = "Requested Stop Event Listening",
             [SpecifiedEventIdWasRemoved] = "Specified Event Id Was Removed",
             [BiosEventNotificationNotRegistered] = "Bios Event Notification Not Registered",
