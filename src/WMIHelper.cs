@@ -249,10 +249,10 @@ namespace Ixvevo.Bridge.Client.SDKs.WMISDK
         /// <param name="filter"> filter (can be null)</param>
         /// <param name="wmiNamespace"> namespace</param>
         /// <returns>JArray value object or throws an exception</returns>
-        public static async Task<JArray> GetWmiPropertyMultiValuesAsync<JArray>(string property, string wmiClass, string filter = null, string wmiNamespace = "ROOT\\CIMV2")
+        public static async Task<T> GetWmiPropertyMultiValuesAsync<T>(string property, string wmiClass, string filter = null, string wmiNamespace = "ROOT\\CIMV2")
         {
             string message = JsonConvert.SerializeObject(new GetWmiPropertyValueRequest(property, wmiClass, filter, wmiNamespace));
-            return await RpcClientUtil.RunCustomCapabilityCommandAsync<JArray>(client, utilHelper, logger, WMIServiceName, message, (uint)WMIServiceCommands.GetWmiPropertyMultiValues);
+            return await RpcClientUtil.RunCustomCapabilityCommandAsync<T>(client, utilHelper, logger, WMIServiceName, message, (uint)WMIServiceCommands.GetWmiPropertyMultiValues);
         }
 
         public static async Task<int> SetBiosSettingAsync(string name, string value, string ac = "")
